@@ -1288,11 +1288,11 @@ public class PlayManager : SingletonMonoBehaviour<PlayManager> {
     }
 
     /// <summary>
-    /// create rebuilds one row per player character. Otherwise each row is refreshed in place.
+    /// isSort rebuilds one row per player character. Otherwise each row is refreshed in place.
     /// Either way DPS is recalculated and shown.
     /// </summary>
-    public void UpdateChara(bool create = false) {
-        if (create) {
+    public void UpdateChara(bool isSort = false) {
+        if (isSort) {
             chara_list.Clear();
             SingletonMonoBehaviour<CommonManager>.Instance.DestroyChildObject(content_chara.transform);
             for (int i = 0; i < SingletonMonoBehaviour<CharactorManager>.Instance.GetPlayerList().Count; i++) {

@@ -1,3 +1,4 @@
+using PrefabsCache;
 using UnityEngine;
 using UnityEngine.UI;
 using DG.Tweening;

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using PrefabsCache;
 using UnityEngine;
 using UnityEngine.UI;
 using System.Numerics;

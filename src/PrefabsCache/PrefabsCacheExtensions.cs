@@ -71,5 +71,10 @@ namespace PrefabsCache
             return go;
         }
 
+		public static void FreeInstance(this GameObject go)
+		{
+			Prefab.FreeInstance(go);
+		}
+
     }
 }

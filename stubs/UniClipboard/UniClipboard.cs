@@ -1,0 +1,15 @@
+// Stand-in for the UniClipboard plug-in (the phone's clipboard): keeps the text in memory.
+public static class UniClipboard
+{
+	static string text = "";
+
+	public static void SetText(string value)
+	{
+		text = value;
+	}
+
+	public static string GetText()
+	{
+		return text;
+	}
+}
