@@ -105,7 +105,7 @@ public class CommonManager : SingletonMonoBehaviour<CommonManager>
             
             result = temp.Substring(0,tmp2);
             result += "." + temp.Substring(tmp2, 2);
-            if(tmp/4 > num.Length)
+            if(tmp/4 >= num.Length)
             {
                 result = "∞";
             }

@@ -1,0 +1,54 @@
+// Test helper: boots the game the way the start does (example/Player), in a new save folder with its own backend
+// store and a fixed random seed, and reads back what the player sees and what is saved.
+using System;
+using System.IO;
+using System.Linq;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+public abstract class GameTest : IDisposable
+{
+	protected readonly string Root = Path.Combine(Path.GetTempPath(), "clicker-tests", Guid.NewGuid().ToString("N"));
+	protected string Save => Path.Combine(Root, "save");
+
+	protected GameTest()
+	{
+		Directory.CreateDirectory(Root);
+		Environment.SetEnvironmentVariable("NCMB_STORE", Path.Combine(Root, "ncmb.json"));
+		Boot(Save);
+	}
+
+	/// <summary>Starts the game on a save folder (again), as the player's start does.</summary>
+	protected void Boot(string save)
+	{
+		UnityEngine.Random.InitState(1);
+		Player.Boot(save);
+	}
+
+	/// <summary>One command of the start (wait, call, set, touch, show, quit); fails on any error it prints.</summary>
+	protected string Run(string command)
+	{
+		string output = Player.Execute(command);
+		Assert.DoesNotContain("error", output, StringComparison.OrdinalIgnoreCase);
+		Assert.DoesNotContain("Exception", output);
+		return output;
+	}
+
+	/// <summary>The text shown at a path that ends with the given name, as the start's show prints it.</summary>
+	protected string Shown(string name, string target = "")
+	{
+		string line = Run(("show " + target).Trim()).Split('\n').Select(l => l.TrimEnd('\r'))
+			.FirstOrDefault(l => l.Contains("/" + name + ": "));
+		Assert.True(line != null, name + " is not shown");
+		return line.Substring(line.IndexOf(": ", StringComparison.Ordinal) + 2);
+	}
+
+	protected static T Get<T>() where T : UnityEngine.MonoBehaviour => SingletonMonoBehaviour<T>.Instance;
+
+	public void Dispose()
+	{
+		UnityEngine.Engine.Reset();
+		try { Directory.Delete(Root, true); } catch (IOException) { }
+	}
+}
