@@ -56,7 +56,8 @@ public static class Player
 		Console.SetOut(output);
 		Console.SetError(output);
 		try { Run(commandLine.Trim()); }
-		catch (Exception e) { output.WriteLine("error: " + (e is TargetInvocationException t ? t.InnerException : e)); }
+		catch (TargetInvocationException e) { output.WriteLine("error: " + e.InnerException); }
+		catch (Exception e) { output.WriteLine("error: " + e.GetType().Name + ": " + e.Message); }
 		finally { Console.SetOut(stdout); Console.SetError(stderr); }
 		return output.ToString();
 	}
@@ -141,7 +142,7 @@ public static class Player
 		var target = Find(path[0]);
 		if (path.Length < 2) throw new ArgumentException("set Target.member[.member...] value");
 		if (p.Length < 2) Console.WriteLine(Format(path.Skip(1).Aggregate((object)target, GetMember)));
-		else SetPath(target, path, 1, p[1], target);
+		else SetPath(target, path, 1, p[1].Length > 1 && p[1].StartsWith("\"") && p[1].EndsWith("\"") ? p[1].Substring(1, p[1].Length - 2) : p[1], target);
 	}
 
 	static object SetPath(object obj, string[] path, int i, string value, Component target)
@@ -149,7 +150,7 @@ public static class Player
 		string name = path[i];
 		if (i == path.Length - 1)
 		{
-			if (!TryConvert(value, MemberType(obj.GetType(), name), target, out object v)) throw new FormatException($"'{value}' does not fit {name}");
+			if (!TryConvert(value, MemberType(obj, name), target, out object v)) throw new FormatException($"'{value}' does not fit {name}");
 			SetMember(obj, name, v);
 		}
 		else
@@ -170,22 +171,25 @@ public static class Player
 		throw new MissingMemberException(type.Name, name);
 	}
 
-	static Type MemberType(Type type, string name) => Member(type, name) is FieldInfo f ? f.FieldType : ((PropertyInfo)Member(type, name)).PropertyType;
+	static Type MemberType(object obj, string name) => obj is IList && int.TryParse(name, out _) ? obj.GetType().GetElementType()
+		: Member(obj.GetType(), name) is FieldInfo f ? f.FieldType : ((PropertyInfo)Member(obj.GetType(), name)).PropertyType;
 
 	static object GetMember(object obj, string name)
 	{
 		if (obj == null) throw new NullReferenceException("null before ." + name);
+		if (obj is IList list && int.TryParse(name, out int i)) return list[i];
 		return Member(obj.GetType(), name) is FieldInfo f ? f.GetValue(obj) : ((PropertyInfo)Member(obj.GetType(), name)).GetValue(obj);
 	}
 
 	static void SetMember(object obj, string name, object value)
 	{
-		if (Member(obj.GetType(), name) is FieldInfo f) f.SetValue(obj, value);
+		if (obj is IList list && int.TryParse(name, out int i)) list[i] = value;
+		else if (Member(obj.GetType(), name) is FieldInfo f) f.SetValue(obj, value);
 		else ((PropertyInfo)Member(obj.GetType(), name)).SetValue(obj, value);
 	}
 
-	// Text to a parameter or member type. A Unity object is named by a member path of the target (e.g. slider_se)
-	// or else by the name of an active scene object.
+	// Text to a parameter or member type. An object is named by a member path of the target (e.g. slider_se),
+	// a Unity object else by the name of an active scene object.
 	static bool TryConvert(string s, Type type, Component target, out object value)
 	{
 		value = null;
@@ -201,7 +205,12 @@ public static class Player
 				value = type == typeof(Vector2) ? (object)new Vector2(v[0], v[1]) : new Vector3(v[0], v[1], v.Length > 2 ? v[2] : 0);
 			}
 			else if (type.IsPrimitive) value = System.Convert.ChangeType(s, type, Inv);
-			else if (typeof(UnityEngine.Object).IsAssignableFrom(type))
+			else if (!typeof(UnityEngine.Object).IsAssignableFrom(type))
+			{
+				value = s.Split('.').Aggregate((object)target, GetMember);
+				return value == null || type.IsInstanceOfType(value);
+			}
+			else
 			{
 				object found;
 				try { found = s.Split('.').Aggregate((object)target, GetMember); }
@@ -211,12 +220,12 @@ public static class Player
 				if (!(found is UnityEngine.Object o) || o == null || !type.IsInstanceOfType(o)) return false;
 				value = found;
 			}
-			else return false;
 			return true;
 		}
 		catch (FormatException) { return false; }
 		catch (OverflowException) { return false; }
 		catch (ArgumentException) { return false; }
+		catch (MissingMemberException) { return false; }
 	}
 
 	// Splits arguments on spaces; "double quotes" keep spaces in one argument.
@@ -233,6 +242,7 @@ public static class Player
 	static string Format(object value)
 	{
 		if (value == null || value is UnityEngine.Object o && o == null) return "null";
+		if (value is UnityEngine.Object uo) return uo.name;
 		if (value is string s) return s;
 		if (value is IEnumerable e) return "[" + string.Join(", ", e.Cast<object>().Select(Format)) + "]";
 		return value is IFormattable f ? f.ToString(null, Inv) : value.ToString();
@@ -252,13 +262,11 @@ public static class Player
 	static Type FindType(string name) => new[] { typeof(PlayManager).Assembly, typeof(GameObject).Assembly, typeof(Player).Assembly }
 		.SelectMany(a => a.GetTypes()).FirstOrDefault(t => t.Name == name && typeof(Component).IsAssignableFrom(t));
 
-	// show [Target]: each shown text as "path: text"; Target is a Type[#n] or the name of an active object.
+	// show [Target]: each shown text as "path: text"; Target is the name of an active object or a Type[#n].
 	static void Show(string target)
 	{
-		IEnumerable<GameObject> tops;
-		if (target == "") tops = Engine.SceneObjects.Where(g => g.transform.parent == null);
-		else if (FindType(target.Split('#')[0]) != null) tops = new[] { Find(target).gameObject };
-		else tops = new[] { Engine.SceneObjects.FirstOrDefault(g => g.activeInHierarchy && g.name == target) ?? throw new ArgumentException("no active object or type: " + target) };
+		var named = Engine.SceneObjects.FirstOrDefault(g => g.activeInHierarchy && g.name == target);
+		var tops = target == "" ? Engine.SceneObjects.Where(g => g.transform.parent == null) : new[] { named ?? Find(target).gameObject };
 		foreach (var top in tops)
 			if (!Hidden(top.transform.parent)) ShowTree(top);
 	}

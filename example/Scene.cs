@@ -168,6 +168,7 @@ static class Scene
 	static GameObject MakeCanvas(Transform parent, string name)
 	{
 		var go = Child(parent, name);
+		go.AddComponent<Canvas>();
 		go.AddComponent<CanvasScaler>();
 		go.AddComponent<CanvasScreenAutoFix>();
 		return go;

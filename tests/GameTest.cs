@@ -23,7 +23,12 @@ public abstract class GameTest : IDisposable
 	protected void Boot(string save)
 	{
 		UnityEngine.Random.InitState(1);
-		Player.Boot(save);
+		var log = new StringWriter();
+		TextWriter stderr = Console.Error;
+		Console.SetError(log);
+		try { Player.Boot(save); }
+		finally { Console.SetError(stderr); }
+		Assert.DoesNotContain("Exception", log.ToString());
 	}
 
 	/// <summary>One command of the start (wait, call, set, touch, show, quit); fails on any error it prints.</summary>

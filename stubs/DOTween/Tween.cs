@@ -112,7 +112,7 @@ namespace DG.Tweening
 			onComplete?.Invoke();
 		}
 
-		public void Complete()
+		internal void CompleteNow()
 		{
 			if (!active || TargetGone)
 			{
@@ -126,13 +126,27 @@ namespace DG.Tweening
 			Finish();
 		}
 
-		public void Kill(bool complete = false)
+		internal void KillNow(bool complete)
 		{
 			if (complete)
 			{
-				Complete();
+				CompleteNow();
 			}
 			active = false;
+		}
+	}
+
+	// Kill and Complete are extensions, as in DOTween, so a tween field that is still null is passed over.
+	public static class TweenExtensions
+	{
+		public static void Complete(this Tween t)
+		{
+			t?.CompleteNow();
+		}
+
+		public static void Kill(this Tween t, bool complete = false)
+		{
+			t?.KillNow(complete);
 		}
 	}
 
