@@ -31,6 +31,7 @@ namespace UnityEngine
 			foreach (var c in src.components)
 			{
 				var cc = (Component)c.RawCopy();
+				Cloner.KeepUnserialized(cc);
 				cc.ResetCopy(this);
 				components.Add(cc);
 				map[c] = cc;

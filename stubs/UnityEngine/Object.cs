@@ -95,6 +95,24 @@ namespace UnityEngine
 			return go;
 		}
 
+		// A script's copy gets only its serialized fields from the original, as in Unity; the others keep what the
+		// script's own field initializers give them (e.g. a new list per copy).
+		internal static void KeepUnserialized(Component copy)
+		{
+			var type = copy.GetType();
+			if (type.Assembly == typeof(Object).Assembly) return;
+			Component fresh = null;
+			foreach (var f in Fields(type))
+				if (!(f.IsPublic && !f.IsNotSerialized && !f.IsInitOnly && Serializable(f.FieldType)))
+					f.SetValue(copy, f.GetValue(fresh ?? (fresh = (Component)Activator.CreateInstance(type, true))));
+		}
+
+		static bool Serializable(Type t) => t.IsPrimitive || t.IsEnum || t == typeof(string) || typeof(Object).IsAssignableFrom(t)
+			|| t.IsValueType && t.Namespace == "UnityEngine"
+			|| t.IsArray && Serializable(t.GetElementType())
+			|| t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>) && Serializable(t.GetGenericArguments()[0])
+			|| !t.IsGenericType && t.IsDefined(typeof(SerializableAttribute), false) && !(t.Namespace ?? "").StartsWith("System");
+
 		static FieldInfo[] Fields(Type type)
 		{
 			if (fieldCache.TryGetValue(type, out var f)) return f;
