@@ -266,6 +266,7 @@ public static class Player
 	static void Show(string target)
 	{
 		var named = Engine.SceneObjects.FirstOrDefault(g => g.activeInHierarchy && g.name == target);
+		if (target != "" && named == null && FindType(target.Split('#')[0]) == null) throw new ArgumentException("no active object or type: " + target);
 		var tops = target == "" ? Engine.SceneObjects.Where(g => g.transform.parent == null) : new[] { named ?? Find(target).gameObject };
 		foreach (var top in tops)
 			if (!Hidden(top.transform.parent)) ShowTree(top);

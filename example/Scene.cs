@@ -101,11 +101,13 @@ static class Scene
 		var camera = Child(root.transform, "Main Camera");
 		camera.tag = "MainCamera";
 		camera.AddComponent<Camera>();
-		Child(root.transform, "EventSystem").AddComponent<EventSystem>().gameObject.AddComponent<TouchEvents>();
+		var events = Child(root.transform, "EventSystem");
+		events.AddComponent<EventSystem>();
+		events.AddComponent<TouchEvents>();
 
 		foreach (var type in new[] { typeof(DataBaseManager), typeof(CommonManager), typeof(AudioManager), typeof(AbilityManager),
 			typeof(StageManager), typeof(EnemyManager), typeof(DataManager) })
-			Child(root.transform, type.Name).AddComponent(type);
+			Manager(root.transform, type);
 
 		// RangeManager's marks on screen (world units; the camera shows x -2.8..2.8, y -5..5); the skill bar holds the skill buttons.
 		var range = Child(root.transform, "RangeManager").AddComponent<RangeManager>();
@@ -114,7 +116,7 @@ static class Scene
 		range.object_gold = Place(range.transform, "object_gold", -1.5f, 4.2f);
 		range.object_dia = Place(range.transform, "object_dia", 1f, 4.2f);
 
-		Child(root.transform, "CharactorManager").AddComponent<CharactorManager>();
+		Manager(root.transform, typeof(CharactorManager));
 		var skill = Child(root.transform, "SkillManager").AddComponent<SkillManager>();
 
 		// The main canvas holds PlayManager and its screen; effects and popups go on the two canvases after it.
@@ -129,7 +131,7 @@ static class Scene
 		for (int i = 0; i < play.footer_list.Length; i++)
 			Child(play.footer_list[i].transform, "Text").AddComponent<Text>();
 		play.footer_list[4].name = "ImageOther";
-		Child(play.group_chara.transform, "ButtonAllLevelUp").AddComponent<Image>().gameObject.AddComponent<Button>();
+		Make(Child(play.group_chara.transform, "ButtonAllLevelUp"), typeof(Button), 0);	// OnCharaAllLevelUp's sender
 		play.trigger_tap.tag = "Tap";
 		play.trigger_tap.AddComponent<Collider2D>();
 		play.trigger_tap.transform.position = new Vector2(10000, 10000);
@@ -161,8 +163,14 @@ static class Scene
 		}
 
 		foreach (var type in new[] { typeof(TimeManager), typeof(SocialManager), typeof(RankingManager), typeof(AdfuriManager) })
-			Child(root.transform, type.Name).AddComponent(type);
+			Manager(root.transform, type);
 		return root;
+	}
+
+	static void Manager(Transform root, Type type)
+	{
+		var c = Child(root, type.Name).AddComponent(type);
+		Fill(c, c.transform);
 	}
 
 	static GameObject MakeCanvas(Transform parent, string name)
