@@ -107,6 +107,7 @@ public class ScriptOption : MonoBehaviour
     public void OnName()
     {
         SingletonMonoBehaviour<DataManager>.Instance.SetName(text_name.text);
+        RankingManager.Instance.ChangeName(text_name.text);
     }
     private void UpdateName()
     {
