@@ -51,6 +51,10 @@ public abstract class GameTest : IDisposable
 
 	protected static T Get<T>() where T : UnityEngine.MonoBehaviour => SingletonMonoBehaviour<T>.Instance;
 
+	/// <summary>The scene objects active in the hierarchy that match.</summary>
+	protected static UnityEngine.GameObject[] Active(Func<UnityEngine.GameObject, bool> which) =>
+		UnityEngine.Engine.SceneObjects.Where(g => g.activeInHierarchy && which(g)).ToArray();
+
 	public void Dispose()
 	{
 		UnityEngine.Engine.Reset();

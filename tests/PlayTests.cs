@@ -10,9 +10,6 @@ public class PlayTests : GameTest
 {
 	DataBaseManager Db => Get<DataBaseManager>();
 
-	static GameObject[] Active(Func<GameObject, bool> which) =>
-		Engine.SceneObjects.Where(g => g.activeInHierarchy && which(g)).ToArray();
-
 	void Kill()
 	{
 		Run("set EnemyManager.hp 1");

@@ -27,8 +27,7 @@ public abstract class ServiceTest : GameTest
 
 	protected static int Db(string field) => Get<DataBaseManager>().GetInt(field);
 
-	protected static int Open<T>() where T : Component =>
-		Engine.SceneObjects.Count(g => g.activeInHierarchy && g.GetComponent<T>() != null);
+	protected static int Open<T>() where T : Component => Active(g => g.GetComponent<T>() != null).Length;
 }
 
 public class ServiceTests : ServiceTest
