@@ -204,13 +204,12 @@ static class Scene
 			if (!Skip.Contains(c.GetType().Name + "." + f.Name)) FillField(c, f, under, depth);
 	}
 
-	// Public or [SerializeField] instance fields of a Unity object type (or an array of one), as Unity serializes them.
+	// Public instance fields of a Unity object type (or an array of one), as Unity serializes them.
 	static IEnumerable<FieldInfo> Fields(Type type)
 	{
 		for (var t = type; t != null && t.Assembly == Game; t = t.BaseType)
-			foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-				if ((f.IsPublic || f.GetCustomAttributes(true).Any(a => a.GetType().Name == "SerializeFieldAttribute"))
-					&& IsUnityType(f.FieldType.IsArray ? f.FieldType.GetElementType() : f.FieldType))
+			foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly))
+				if (f.IsPublic && IsUnityType(f.FieldType.IsArray ? f.FieldType.GetElementType() : f.FieldType))
 					yield return f;
 	}
 
