@@ -39,7 +39,7 @@ public class ScriptReview : MonoBehaviour
                 SingletonMonoBehaviour<AudioManager>.Instance.PlaySE("se_close");
                 break;
             case 2:
-                SingletonMonoBehaviour<DataBaseManager>.Instance.SetData("REVIEW", 1);
+                SingletonMonoBehaviour<DataManager>.Instance.SetReview();
                 SingletonMonoBehaviour<AudioManager>.Instance.PlaySE("se_close");
                 break;
         }

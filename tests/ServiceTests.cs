@@ -183,21 +183,39 @@ public class ServiceTests : ServiceTest
 		Assert.Equal(1, Open<ScriptHelp>());
 	}
 
-	[Fact]
-	public void Review_prompt_closes_on_decline_and_opens_the_store_on_accept()
+	// Draws allies with the gacha, closing each, until the review prompt opens; false if it did not within n draws.
+	bool DrawUntilReview(int n)
 	{
-		Run("call PlayManager.OnReview");
-		Run("wait 0.1");
+		Run("call PlayManager.UpdateDia " + 10 * n);
+		for (int i = 0; i < n; i++)
+		{
+			Run("call PlayManager.OnGachaStart");
+			Run("wait 0.6");
+			Run("call PlayManager.GachaClose");
+			Run("wait 0.5");
+			if (Open<ScriptReview>() > 0) return true;
+		}
+		return false;
+	}
+
+	[Fact]
+	public void Review_prompt_asks_again_after_later_never_after_never_and_opens_the_store_on_accept()
+	{
+		Assert.True(DrawUntilReview(20));
 		Run("call ScriptReview.OnButton 1");
 		Run("wait 0.5");
 		Assert.Equal(0, Open<ScriptReview>());
 		Assert.Equal(0, Db("REVIEW"));
+		Assert.True(DrawUntilReview(20));
+		Run("call ScriptReview.OnButton 2");
+		Run("wait 0.5");
+		Assert.False(DrawUntilReview(30));
+		Assert.Equal(1, Db("REVIEW"));
 		Run("call PlayManager.OnReview");
 		Run("wait 0.1");
 		Assert.Contains("OpenURL: https://link.example/app-android", Run("call ScriptReview.OnButton 0"));
 		Run("wait 0.5");
 		Assert.Equal(0, Open<ScriptReview>());
-		Assert.Equal(1, Db("REVIEW"));
 	}
 
 	[Fact]
