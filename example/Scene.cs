@@ -92,7 +92,8 @@ static class Scene
 	}
 
 	// The play scene under one root, which is activated at once as Unity loads a scene: every object is active before
-	// the first Awake, and Awake runs in creation order (this order is the script execution order that works).
+	// the first Awake, and Awake runs in hierarchy order, depth first (this order is the script execution order that
+	// works: the skill buttons under RangeManager wake before SkillManager, whose Awake enables the bought ones).
 	public static GameObject Build()
 	{
 		var root = new GameObject("Scene");

@@ -69,10 +69,15 @@ public class ProgressTests : ProgressTest
 		Assert.True(DateTime.Parse(Get<DataBaseManager>().GetCoolTime(1)) > DateTime.Now.AddSeconds(290));
 		Run("quit");
 		Boot(Save);
+		Assert.Equal("(1.0, 1.0, 0.0)", Run("set ScriptSkillButton#1.button_skill.transform.localScale").Trim());
+		Assert.Equal("(0.0, 0.0, 0.0)", Run("set ScriptSkillButton#2.button_skill.transform.localScale").Trim());
 		Assert.Matches("^0(4:5|5:00)", Shown("text_time", "skill_button1"));
 		Run("call ScriptSkillButton#1.OnSkill");
 		Run("wait 3");
 		Assert.Equal("2", Shown("text_floor"));
+		Run("call ScriptSkillButton#1.SkillReset");
+		Run("call ScriptSkillButton#1.OnSkill");
+		Assert.Equal("00:01", Shown("text_time", "skill_button1"));
 	}
 
 	[Fact]

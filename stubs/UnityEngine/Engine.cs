@@ -102,10 +102,11 @@ namespace UnityEngine
 				}
 		}
 
+		// The object and its descendants in hierarchy order (depth first), the order in which they wake.
 		internal static List<GameObject> Hierarchy(GameObject go)
 		{
 			var list = new List<GameObject> { go };
-			for (int i = 0; i < list.Count; i++) list.AddRange(list[i].transform.children.Select(t => t.gameObject));
+			foreach (var t in go.transform.children.ToArray()) list.AddRange(Hierarchy(t.gameObject));
 			return list;
 		}
 
