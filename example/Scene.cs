@@ -69,6 +69,8 @@ static class Scene
 		if (name.StartsWith("Text")) go.AddComponent<TextMeshProUGUI>();
 		else if (name == "ImageEnemy" || name == "Gacha" || name == "Login") go.AddComponent<Image>();
 		if (script != null) Fill(go.AddComponent(script), go.transform);
+		// Triggers, as the Unity prefabs have them (reach in world units, to fit the placeholder art).
+		if (name == "Coin" || name == "Dia" || name == "Bullet" || name == "Player") go.AddComponent<Collider2D>().size = name == "Player" ? 0.5f : 0.3f;
 		switch (name)
 		{
 			case "Coin": go.tag = "Coin"; break;
@@ -134,7 +136,7 @@ static class Scene
 		play.footer_list[4].name = "ImageOther";
 		Make(Child(play.group_chara.transform, "ButtonAllLevelUp"), typeof(Button), 0);	// OnCharaAllLevelUp's sender
 		play.trigger_tap.tag = "Tap";
-		play.trigger_tap.AddComponent<Collider2D>();
+		play.trigger_tap.AddComponent<Collider2D>().size = 0.3f;
 		play.trigger_tap.transform.position = new Vector2(10000, 10000);
 		foreach (var group in new[] { play.canvas_group_skill, play.canvas_group_chara, play.canvas_group_gacha, play.canvas_group_tensei, play.canvas_group_other })
 			group.alpha = 0;

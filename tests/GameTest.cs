@@ -49,6 +49,10 @@ public abstract class GameTest : IDisposable
 		return line.Substring(line.IndexOf(": ", StringComparison.Ordinal) + 2);
 	}
 
+	/// <summary>A touch, with the drag handler, on the screen point that shows this world point.</summary>
+	protected string TouchAt(UnityEngine.Vector3 world) =>
+		Run(FormattableString.Invariant($"touch {(world.x / 5.625f + 0.5f) * 1080} {(world.y / 10 + 0.5f) * 1920} PlayManager.OnDrag"));
+
 	protected static T Get<T>() where T : UnityEngine.MonoBehaviour => SingletonMonoBehaviour<T>.Instance;
 
 	/// <summary>The scene objects active in the hierarchy that match.</summary>

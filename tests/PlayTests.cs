@@ -51,6 +51,9 @@ public class PlayTests : GameTest
 	[Fact]
 	public void A_boss_floor_warns_names_the_boss_shoots_and_clears_to_the_next_floor_with_gems()
 	{
+		Run("call DataManager.AddDia 10");
+		Run("call PlayManager.OnGachaStart");
+		Run("call PlayManager.GachaClose");
 		Run("set DataManager.floor 9");
 		Kill();
 		Run("wait 0.3");
@@ -65,6 +68,12 @@ public class PlayTests : GameTest
 		Run("wait 11.5");
 		Assert.DoesNotContain("text_warning1", Run("show"));
 		Assert.NotEmpty(Active(g => g.GetComponent<ScriptBullet>() != null));
+
+		// A bullet that reaches the ally knocks it down (type 3); a touch on it heals it (type 1).
+		for (int i = 0; i < 50 && Run("set ScriptPlayer.type").Trim() != "3"; i++) Run("wait 0.2");
+		Assert.Equal("3", Run("set ScriptPlayer.type").Trim());
+		TouchAt(Assert.Single(Active(g => g.GetComponent<ScriptPlayer>() != null)).transform.position);
+		Assert.Equal("1", Run("set ScriptPlayer.type").Trim());
 
 		Kill();
 		Run("wait 1");
@@ -127,5 +136,13 @@ public class PlayTests : GameTest
 		}
 		Run("wait 1.1");
 		Assert.Empty(hits());
+
+		// A drag onto a landed coin collects it at once, long before its own 3 to 5 s timer.
+		Run("call PlayManager.OnDragExit");
+		Run("call PlayManager.OnTap");
+		Run("wait 0.7");
+		TouchAt(Assert.Single(Active(g => g.GetComponent<ScriptCoin>() != null)).transform.position);
+		Run("wait 0.5");
+		Assert.Equal("1", Shown("text_gold", "Canvas"));
 	}
 }

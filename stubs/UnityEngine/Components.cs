@@ -20,7 +20,11 @@ namespace UnityEngine
 		public Vector3 ScreenToWorldPoint(Vector3 s) => ViewportToWorldPoint(new Vector3(s.x / Screen.width, s.y / Screen.height, s.z));
 	}
 
-	public class Collider2D : Behaviour { }
+	// A trigger; size is its reach in world units (see Engine's contacts).
+	public class Collider2D : Behaviour
+	{
+		public float size { get; set; }
+	}
 
 	public class Rigidbody : Component
 	{

@@ -1,4 +1,4 @@
-// Stand-in for the Unity player loop (Unity engine): the Engine frame loop the start drives, the life cycle, Time.
+// Stand-in for the Unity player loop (Unity engine): the Engine frame loop the start drives, the life cycle, 2D trigger contacts, Time.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -15,6 +15,8 @@ namespace UnityEngine
 		internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
 		internal static readonly List<(Object obj, double due)> destroys = new List<(Object, double)>();
 		internal static readonly Dictionary<string, Object> assets = new Dictionary<string, Object>();
+		internal static readonly List<Collider2D> colliders = new List<Collider2D>();
+		static HashSet<(Collider2D, Collider2D)> contacts = new HashSet<(Collider2D, Collider2D)>();
 		internal static int frame;
 		internal static double time, unscaledTime;
 
@@ -43,6 +45,7 @@ namespace UnityEngine
 				var update = Methods.Of(b).Update;
 				if (update != null && b.started && b.onEnabled && !b.destroyed) Call(b, update);
 			}
+			Contacts();
 			foreach (var co in coroutines.ToArray())
 			{
 				if (co.done) continue;
@@ -67,13 +70,37 @@ namespace UnityEngine
 		{
 			foreach (var go in all) { go.destroyed = true; foreach (var c in go.components) c.destroyed = true; }
 			foreach (var a in assets.Values) a.destroyed = true;
-			all.Clear(); behaviours.Clear(); coroutines.Clear(); destroys.Clear(); assets.Clear();
+			all.Clear(); behaviours.Clear(); coroutines.Clear(); destroys.Clear(); assets.Clear(); colliders.Clear(); contacts.Clear();
 			Resources.Clear();
 			PlayerPrefs.Clear();
 			Input.Clear();
 			frame = 0; time = unscaledTime = 0; Time.timeScale = 1;
 			QuitRequested = false;
 			OnReset?.Invoke();
+		}
+
+		// 2D trigger contacts: two enabled colliders on live objects touch while their distance is under the sum of their
+		// sizes; each behaviour on both objects gets OnTriggerEnter2D(the other) on the frame the contact begins.
+		static void Contacts()
+		{
+			colliders.RemoveAll(c => c.destroyed);
+			var live = colliders.Where(c => c.enabled && c.go.Live).ToList();
+			var now = new HashSet<(Collider2D, Collider2D)>();
+			for (int i = 0; i < live.Count; i++)
+				for (int j = i + 1; j < live.Count; j++)
+				{
+					Collider2D a = live[i], b = live[j];
+					if (((Vector2)a.transform.position - (Vector2)b.transform.position).magnitude >= a.size + b.size) continue;
+					now.Add((a, b));
+					if (!contacts.Contains((a, b))) { TriggerEnter(a, b); TriggerEnter(b, a); }
+				}
+			contacts = now;
+		}
+
+		static void TriggerEnter(Collider2D self, Collider2D other)
+		{
+			foreach (var c in self.go.components.ToArray())
+				if (c is MonoBehaviour b && b.awoken && !b.destroyed) Call(b, Methods.Of(b).OnTriggerEnter2D, other);
 		}
 
 		public static void RegisterAsset(string path, Object asset)
@@ -211,7 +238,7 @@ namespace UnityEngine
 		sealed class Methods
 		{
 			static readonly Dictionary<Type, Methods> cache = new Dictionary<Type, Methods>();
-			public MethodInfo Awake, OnEnable, Start, Update, OnDisable, OnDestroy, OnApplicationPause, OnApplicationQuit;
+			public MethodInfo Awake, OnEnable, Start, Update, OnDisable, OnDestroy, OnApplicationPause, OnApplicationQuit, OnTriggerEnter2D;
 
 			public static Methods Of(MonoBehaviour b)
 			{
@@ -222,6 +249,7 @@ namespace UnityEngine
 					Awake = Find(t, "Awake"), OnEnable = Find(t, "OnEnable"), Start = Find(t, "Start"), Update = Find(t, "Update"),
 					OnDisable = Find(t, "OnDisable"), OnDestroy = Find(t, "OnDestroy"),
 					OnApplicationPause = Find(t, "OnApplicationPause", typeof(bool)), OnApplicationQuit = Find(t, "OnApplicationQuit"),
+					OnTriggerEnter2D = Find(t, "OnTriggerEnter2D", typeof(Collider2D)),
 				};
 			}
 

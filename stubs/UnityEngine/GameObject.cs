@@ -34,6 +34,7 @@ namespace UnityEngine
 				Cloner.KeepUnserialized(cc);
 				cc.ResetCopy(this);
 				components.Add(cc);
+				if (cc is Collider2D collider) Engine.colliders.Add(collider);
 				map[c] = cc;
 				if (cc is RectTransform rt) _transform = rt;
 			}
@@ -64,6 +65,7 @@ namespace UnityEngine
 			var c = (Component)Activator.CreateInstance(type, true);
 			c.go = this;
 			components.Add(c);
+			if (c is Collider2D collider) Engine.colliders.Add(collider);
 			if (c is MonoBehaviour b) Engine.Refresh(b);
 			return c;
 		}
