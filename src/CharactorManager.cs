@@ -345,6 +345,11 @@ public class CharactorManager : SingletonMonoBehaviour<CharactorManager>
     {
         bool result = false;
 
+        if(target_list.Count == 0)
+        {
+            return result;
+        }
+
         System.Numerics.BigInteger gold = SingletonMonoBehaviour<DataManager>.Instance.GetGold() / target_list.Count;  // 全員均等
 
         System.Numerics.BigInteger temp = 0;

@@ -225,16 +225,14 @@ public class PlayManager : SingletonMonoBehaviour<PlayManager> {
         Prefab.Energy21.CreateInstance(50);
         Prefab.Energy5.CreateInstance(80);
 
-        // Init runs before the singleton check. A second copy therefore also runs Init, spawns an
-        // enemy and starts coroutines before it removes its component.
-        Init();
-
         if (this != SingletonMonoBehaviour<PlayManager>.Instance) {
             Destroy(this);
             return;
         }
 
         DontDestroyOnLoad(this.gameObject);
+
+        Init();
     }
 
     public void Init() {

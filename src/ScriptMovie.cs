@@ -124,7 +124,7 @@ public class ScriptMovie : MonoBehaviour
             SingletonMonoBehaviour<AdfuriManager>.Instance.GetAdhuriReward().onFinishPlaying = onFinishedPlaying;
             SingletonMonoBehaviour<AdfuriManager>.Instance.playMovieReward();
         }
-        else
+        else if (is_open)
         {
             transform.DOLocalMoveY(1920, 0.2f).OnComplete(() =>
             {

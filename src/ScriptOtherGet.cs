@@ -67,6 +67,7 @@ public class ScriptOtherGet : MonoBehaviour
         //ボタンは見えないよう(スケールを０で)
         button_ok.transform.localScale = new Vector2(0f, 0f);
         button_twitter.transform.localScale = new Vector2(0f, 0f);
+        button_ok.interactable = true;
 
         //SEを再生
         SingletonMonoBehaviour<AudioManager>.Instance.PlaySE("se_enemy_get", 0f);
@@ -87,6 +88,7 @@ public class ScriptOtherGet : MonoBehaviour
     public void OnClose()
     {
         SingletonMonoBehaviour<AudioManager>.Instance.PlaySE("se_treasure", 0f);
+        button_ok.interactable = false;
 
         transform.DOScale(0.1f, 0.2f);
         transform.DORotate(new Vector3(0, 0, 3600f), 0.2f, RotateMode.FastBeyond360);

@@ -85,7 +85,7 @@ public class ScriptPlayer : MonoBehaviour
         this.visible = visible;
         this.favorite = favorite;
         // This inverts the stored flag: 0 becomes 1 and anything else becomes 0. SetTarget stores
-        // its value unchanged, so a value that round-trips through SetData and SetTarget flips.
+        // it through SetCharaTarget, which inverts it the same way, so the flag loads as it was set.
         this.target = target == 0 ? 1 : 0;
 
         image_chara.sprite = SingletonMonoBehaviour<CharactorManager>.Instance.GetSprite(no);

@@ -4,6 +4,8 @@ using UnityEngine;
 using UnityEngine.UI;
 using System.Numerics;
 using DG.Tweening;
+using Vector2 = UnityEngine.Vector2;
+using Quaternion = UnityEngine.Quaternion;
 
 /// <summary>
 /// Holds the eight skills' level and damage data and plays each skill's cut-in, voice and effects

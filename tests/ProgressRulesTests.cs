@@ -27,6 +27,8 @@ public class ProgressRulesTests : ProgressTest
 	[Fact]
 	public void All_level_up_splits_coins_evenly_over_the_target_allies_and_saves_the_rest()
 	{
+		Run("call PlayManager.OnCharaAllLevelUp ButtonAllLevelUp");
+		Run("wait 0.3");
 		int[] no = Draw(3);
 		var charas = Get<CharactorManager>();
 		charas.GetPlayerData(no[0]).AddLevel(9);

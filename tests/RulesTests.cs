@@ -129,6 +129,10 @@ public class RulesTests : GameTest
 	[Fact]
 	public void The_pool_grows_when_empty_reuses_a_freed_copy_and_frees_one_after_its_time()
 	{
+		var parent = new GameObject("pool").transform;
+		Prefab.Firework_02.CreateInstance(3, parent);
+		for (int i = 0; i < 3; i++) Assert.Same(parent, Prefab.Firework_02.GetInstance().transform.parent);
+
 		var prefab = Prefab.God_ray_03;
 		var a = prefab.GetInstance();
 		var b = prefab.GetInstance();

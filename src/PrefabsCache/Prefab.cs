@@ -183,6 +183,9 @@ namespace PrefabsCache {
 		}
 
 		public string GetReadableName() {
+			if (this == None) {
+				return null;
+			}
 			// A space goes before every capital letter, so "TextBlack" becomes " Text Black",
 			// leading space included.
 			return Regex.Replace(GetName(), "([A-Z])", " $1");

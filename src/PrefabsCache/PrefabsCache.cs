@@ -329,7 +329,7 @@ namespace PrefabsCache
 			}
 
             GameObject o;
-            if ((o = cache.Dequeue()) == null || create)
+            if (create || (o = cache.Dequeue()) == null)
             {
                 o = CreateInstance(prefab.Id, increaseCache: true);
             }
